@@ -1,0 +1,21 @@
+using UnityEngine;
+
+namespace Photon
+{
+    public class MonoBehaviour : UnityEngine.MonoBehaviour
+    {
+        private PhotonView pvCache;
+
+        public PhotonView photonView
+        {
+            get
+            {
+                // The view lookup runs once and is cached for later calls.
+                if (this.pvCache == null)
+                    this.pvCache = PhotonView.Get((Component)this);
+
+                return this.pvCache;
+            }
+        }
+    }
+}
