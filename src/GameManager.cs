@@ -35,6 +35,7 @@ namespace IOGame
 			Options.Init();
 			UfoSync.Init();
 			SetGameDisabled(false);
+			GameStarted = false;
 			SearchingForPlayersUI searchingForPlayers = UnityEngine.Object.FindObjectOfType<SearchingForPlayersUI>();
 			searchingForPlayers.gameObject.SetActive(false);
 			TimeToEnd = 120f;
