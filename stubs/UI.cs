@@ -26,6 +26,15 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) => m_Listeners.Add(call);
         public void RemoveListener(UnityAction<T0> call) => m_Listeners.Remove(call);
         public void Invoke(T0 arg0) => m_Listeners.ToList().ForEach(l => l(arg0));
+
+        /// <summary>A control's value setter: a new value is stored and sent to the listeners.</summary>
+        internal void Set(ref T0 field, T0 value)
+        {
+            if (Equals(field, value))
+                return;
+            field = value;
+            Invoke(value);
+        }
     }
 }
 
@@ -68,17 +77,7 @@ namespace UnityEngine.UI
         float m_Value;
         public UnityEvent<float> onValueChanged = new UnityEvent<float>();
 
-        public float value
-        {
-            get => m_Value;
-            set
-            {
-                if (m_Value == value)
-                    return;
-                m_Value = value;
-                onValueChanged.Invoke(value);
-            }
-        }
+        public float value { get => m_Value; set => onValueChanged.Set(ref m_Value, value); }
     }
 
     public class Dropdown : Behaviour
@@ -87,17 +86,7 @@ namespace UnityEngine.UI
         public List<OptionData> options = new List<OptionData>();
         public UnityEvent<int> onValueChanged = new UnityEvent<int>();
 
-        public int value
-        {
-            get => m_Value;
-            set
-            {
-                if (m_Value == value)
-                    return;
-                m_Value = value;
-                onValueChanged.Invoke(value);
-            }
-        }
+        public int value { get => m_Value; set => onValueChanged.Set(ref m_Value, value); }
 
         public class OptionData
         {
