@@ -158,6 +158,45 @@ namespace Tests
         }
 
         [Fact]
+        public void ACarRemovedInViewExplodesAndOneRemovedOffScreenDoesNot()
+        {
+            GameObject ufo = Play.Match(online: false);
+            Vector3 seen = ufo.transform.position + new Vector3(0, -ufo.transform.position.y, 8);
+            Car inView = CarOn(seen - new Vector3(80, 0, 0), seen);
+            Car offScreen = CarOn(seen + new Vector3(0, 0, 200), seen + new Vector3(40, 0, 200));
+
+            Assert.Equal(0, ExplosionsWhenRemoved(offScreen));
+            Assert.Equal(1, ExplosionsWhenRemoved(inView));
+        }
+
+        static int ExplosionsWhenRemoved(Car car)
+        {
+            int Explosions() => Object.FindObjectsOfType<ParticleSystem>().Count(p => p.gameObject.name == "CarExplosion(Clone)");
+            for (int i = 0; i < 400; i++)
+            {
+                int before = Explosions();
+                Engine.Frame();
+                if (car == null)
+                    return Explosions() - before;
+            }
+            return -1;
+        }
+
+        static Car CarOn(params Vector3[] waypoints)
+        {
+            var path = new GameObject("TestPath");
+            foreach (Vector3 point in waypoints)
+            {
+                var waypoint = new GameObject("Waypoint");
+                waypoint.transform.position = point;
+                waypoint.transform.SetParent(path.transform);
+            }
+            Car car = Object.Instantiate(Game.CarPrefab.GetComponent<Car>());
+            car.FollowPath(path.AddComponent<Path>());
+            return car;
+        }
+
+        [Fact]
         public void PeopleWalkTheirPathsBackAndForthScreamAndAreRemovedAtTheEnd()
         {
             Play.Match(online: false);
