@@ -142,7 +142,7 @@ namespace UnityEngine
         public override Bounds bounds => new Bounds(transform.position + Vector3.Scale(transform.lossyScale, center), Vector3.Scale(transform.lossyScale, size));
     }
 
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum QueryTriggerInteraction { UseGlobal, Collide }
 
     public struct Ray
     {
@@ -264,7 +264,7 @@ namespace UnityEngine
         }
     }
 
-    public enum ParticleSystemScalingMode { Hierarchy, Local, Shape }
+    public enum ParticleSystemScalingMode { Hierarchy, Local }
 
     public class ParticleSystem : Component
     {

@@ -11,8 +11,6 @@ namespace Tests
 {
     public class MultiplayerTests
     {
-        static int Pickable => LayerMask.NameToLayer("PickableObjects");
-
         [Fact]
         public void MultiplayerMatchFillsTheRoomWithAiAndEndsWithARankedList()
         {
@@ -94,7 +92,7 @@ namespace Tests
             UfoSync ai = Play.Ais[0];
             foreach (UfoSync other in Play.Ais.Where(a => a != ai))
                 other.gameObject.SetActive(false);
-            foreach (Collider c in Object.FindObjectsOfType<Collider>().Where(c => c.gameObject.layer == Pickable))
+            foreach (Collider c in Object.FindObjectsOfType<Collider>().Where(c => c.gameObject.layer == Play.Pickable))
                 Object.Destroy(c.gameObject);
             Engine.Frame();
             var at = new Vector3(30, 0, -20);
@@ -110,8 +108,8 @@ namespace Tests
 
             Assert.True(Engine.Run(20, () => small.layer == 0));
             Assert.InRange((ai.transform.position - target - new Vector3(0, ai.transform.position.y, 0)).magnitude, 0, 2);
-            Assert.Equal(Pickable, person.layer);
-            Assert.Equal(Pickable, big.layer);
+            Assert.Equal(Play.Pickable, person.layer);
+            Assert.Equal(Play.Pickable, big.layer);
         }
 
         [Fact]

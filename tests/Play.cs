@@ -63,6 +63,8 @@ namespace Tests
             return Start(online);
         }
 
+        public static int Pickable => LayerMask.NameToLayer("PickableObjects");
+
         public static GameObject Local => GameObject.FindGameObjectsWithTag("LocalPlayer").FirstOrDefault();
 
         public static UfoSync[] Ais => Object.FindObjectsOfType<UfoSync>().Where(u => u.GetComponent<UfoAI>().enabled).ToArray();
@@ -88,7 +90,7 @@ namespace Tests
             box.transform.localScale = new Vector3(size, 1, size);
             box.transform.position = new Vector3(at.x, 0, at.z);
             box.tag = tag;
-            box.layer = LayerMask.NameToLayer("PickableObjects");
+            box.layer = Pickable;
             return box;
         }
     }

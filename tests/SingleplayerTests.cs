@@ -13,8 +13,6 @@ namespace Tests
 {
     public class SingleplayerTests
     {
-        static int Pickable => LayerMask.NameToLayer("PickableObjects");
-
         [Fact]
         public void SingleplayerMatchCountsDownPlaysTwoMinutesAndKeepsTheBestScore()
         {
@@ -91,7 +89,7 @@ namespace Tests
 
             Assert.Equal(0, box.layer);
             Assert.True(box.transform.position.y > 0);
-            Assert.Equal(Pickable, wide.layer);
+            Assert.Equal(Play.Pickable, wide.layer);
             Assert.NotEqual(1, wide.transform.position.x);
             Assert.False(human.enabled);
             Assert.False(car.enabled);
