@@ -218,7 +218,7 @@ namespace IOGame
                 if (initialSize > maxHeight)
                 {
                     float scale = maxHeight / initialSize;
-                    col.transform.localScale = new Vector3(scale, scale, scale);
+                    col.transform.localScale *= scale;
                 }
                 
 

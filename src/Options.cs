@@ -77,7 +77,6 @@ namespace IOGame
             Load(out volume, out quality);
             // Values are set before the listeners are attached, so loading does not write prefs or
             // reapply settings.
-            QualityDropdown.value = quality;
             VolumeSlider.value = volume;
 
             // Options are rebuilt from the project's quality levels so dropdown indices match
@@ -87,6 +86,7 @@ namespace IOGame
             {
                 QualityDropdown.options.Add(new Dropdown.OptionData {text = name});
             }
+            QualityDropdown.value = quality;
             QualityDropdown.onValueChanged.AddListener(OnQualitySelected);
             VolumeSlider.onValueChanged.AddListener(OnVolumeChanged);
         }

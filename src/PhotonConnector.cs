@@ -100,8 +100,9 @@ namespace IOGame
 
         private void OnApplicationPause(bool pauseStatus)
         {
-            // Fires on both pause and resume, returning to the menu either way.
-            SceneManager.LoadScene("Menu");
+            // Fires on both pause and resume; only a pause returns to the menu.
+            if (pauseStatus)
+                SceneManager.LoadScene("Menu");
         }
 
         private static void CreateRoom()

@@ -71,9 +71,9 @@ namespace IOGame
                 Color = s_ColorForIds[m_Id];
             else
             {
-                // Colour comes from the spawn order, so counts above eight would index past the
-                // table.
-                var colorIndex = UfoCount - 1;
+                // Colour comes from the spawn order, wrapping round the table for a ninth saucer
+                // that another client owns and removes.
+                var colorIndex = (UfoCount - 1) % k_Colors.Length;
 
                 Color = k_Colors[colorIndex];
 
@@ -97,8 +97,8 @@ namespace IOGame
         void OnDestroy()
         {
             // Only the owner schedules the respawn, carrying score and kills over after a 3 second
-            // delay.
-            if (photonView.isMine)
+            // delay; a ninth saucer removed in Awake has no nick and is not respawned.
+            if (photonView.isMine && Nick != null)
             {
                 var gameManager = FindObjectOfType<GameManager>();
 

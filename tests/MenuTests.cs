@@ -111,6 +111,9 @@ namespace Tests
             Assert.Equal("Menu", Application.loadedLevelName);
 
             Play.Start(online: true);
+            Engine.Send("OnApplicationPause", false);
+            Engine.Frame();
+            Assert.True(PhotonNetwork.inRoom);
             Engine.Send("OnApplicationPause", true);
             Engine.Frame();
             Assert.Equal("Menu", Application.loadedLevelName);

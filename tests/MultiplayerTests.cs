@@ -155,13 +155,36 @@ namespace Tests
         }
 
         [Fact]
-        public void ANinthSaucerIsRemovedByItsOwner()
+        public void ANinthSaucerIsRemovedByItsOwnerAndNotRespawned()
         {
             Play.Match(online: true);
+            var most = new GameObject("MostSaucers", typeof(MostSaucers)).GetComponent<MostSaucers>();
             PhotonNetwork.Instantiate("Player", Vector3.zero, Quaternion.identity, 0, new object[] { 0 });
             Engine.Frame();
             Assert.Equal(8, Object.FindObjectsOfType<UfoSync>().Length);
             Assert.Equal(8, UfoSync.UfoCount);
+            most.Count = 0;
+            Engine.Run(4);
+            Assert.Equal(8, most.Count);
+
+            // One that another client owns is removed by that client; here it gets set up meanwhile.
+            var view = Game.PlayerPrefab.GetComponent<PhotonView>();
+            view.owner = new PhotonPlayer { ID = 2, NickName = "Remote" };
+            view.instantiationData = new object[] { 0 };
+            UfoSync remote = Object.Instantiate(Game.PlayerPrefab).GetComponent<UfoSync>();
+            view.owner = null;
+            view.instantiationData = null;
+            Engine.Frame();
+            Assert.Equal("Player - Remote", remote.gameObject.name);
+            Assert.Equal(9, UfoSync.UfoCount);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        /// <summary>The most saucers that stood at once in a frame, before its deferred Destroy.</summary>
+        class MostSaucers : MonoBehaviour
+        {
+            public int Count;
+            void LateUpdate() => Count = System.Math.Max(Count, UfoSync.UfoCount);
         }
     }
 }
