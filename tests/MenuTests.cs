@@ -39,14 +39,17 @@ namespace Tests
         {
             Play.Menu();
             var field = Object.FindObjectOfType<InputField>();
-            Assert.StartsWith("Guest", field.text);
-            Assert.Equal(field.text, PlayerPrefs.GetString("nick"));
+            string guest = field.text;
+            Assert.Matches("^Guest[0-9]{1,4}$", guest);
+            PlayerPrefs.FilePath = PlayerPrefs.FilePath;
+            Assert.Equal(guest, PlayerPrefs.GetString("nick"));
 
             field.text = " ";
             field.onEndEdit.Invoke(field.text);
-            Assert.StartsWith("Guest", Options.NickName);
+            Assert.Equal(guest, Options.NickName);
             field.text = "Ada";
             field.onEndEdit.Invoke(field.text);
+            PlayerPrefs.FilePath = PlayerPrefs.FilePath;
             Play.Load("Menu");
             Assert.Equal("Ada", Object.FindObjectOfType<InputField>().text);
 

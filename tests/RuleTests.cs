@@ -1,4 +1,4 @@
-// The rules that need no scene: bounds, camera visibility, the touch stick, the nickname.
+// The rules that need no scene: bounds, camera visibility, the touch stick.
 using IOGame;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -74,22 +74,6 @@ namespace Tests
             Assert.Equal(-0.6f, touch.Horizontal, 4);
             touch.OnPointerUp(new PointerEventData { pointerId = 2 });
             Assert.Equal((0f, 0f), (touch.Horizontal, touch.Vertical));
-        }
-
-        [Fact]
-        public void NickNameIsAKeptGuestNameUntilANonBlankNickIsSet()
-        {
-            Play.Fresh();
-            string guest = Options.NickName;
-            Assert.Matches("^Guest[0-9]{1,4}$", guest);
-            PlayerPrefs.FilePath = PlayerPrefs.FilePath;
-            Assert.Equal(guest, Options.NickName);
-
-            Options.SetNick("  ");
-            Assert.Equal(guest, Options.NickName);
-            Options.SetNick("Ada");
-            PlayerPrefs.FilePath = PlayerPrefs.FilePath;
-            Assert.Equal("Ada", Options.NickName);
         }
     }
 }
