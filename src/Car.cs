@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Unity.Mathematics;
 using UnityEngine.Advertisements;
 using ExitGames.Client.Photon;
 
@@ -42,7 +41,7 @@ namespace IOGame
 
 		private const float k_Acceleration = 30f;
 
-		private const float k_Decceleration = 40f;
+		private const float k_Deceleration = 40f;
 
 		private const float k_TurningSpeed = 180f;
 
@@ -62,11 +61,11 @@ namespace IOGame
 			base.enabled = true;
 			m_Waypoints = path.Waypoints;
 			Vector3 position = m_Waypoints[0].position;
-			Vector3 vector = m_Waypoints[1].position;
+			Vector3 nextPosition = m_Waypoints[1].position;
 			m_CurrentTargetWaypointIdx = 1;
 			base.transform.position = position;
 			// With FixRotation the model is authored backwards, so it faces away from travel.
-			base.transform.rotation = Quaternion.LookRotation((vector - position) * ((!FixRotation) ? 1 : (-1)));
+			base.transform.rotation = Quaternion.LookRotation((nextPosition - position) * ((!FixRotation) ? 1 : (-1)));
 			if (IsVisible)
 			{
 				Hide();
@@ -86,17 +85,16 @@ namespace IOGame
 			}
 			m_Renderers = GetComponentsInChildren<Renderer>();
 			m_MainCamera = Camera.main;
-			m_Speed = 30f;
+			m_Speed = MaxSpeed;
 		}
 
 		private bool IsVisible => m_MainCamera.Sees(base.transform.position);
 
 		private void Hide()
 		{
-			Renderer[] renderers = m_Renderers;
-			foreach (Renderer obj in renderers)
+			foreach (Renderer renderer in m_Renderers)
 			{
-				obj.enabled = false;
+				renderer.enabled = false;
 			}
 			m_Hidden = true;
 		}
@@ -119,7 +117,7 @@ namespace IOGame
 				// unseen removals make no effect.
 				if (!m_Hidden && (IsVisible || m_MainCamera.Sees(base.transform.position + base.transform.forward * 10f) || m_MainCamera.Sees(base.transform.position - base.transform.forward * 10f)))
 				{
-					UnityEngine.Object.Instantiate(s_CarExplosionPrefab, base.transform.position, quaternion.identity);
+					UnityEngine.Object.Instantiate(s_CarExplosionPrefab, base.transform.position, Quaternion.identity);
 				}
 				UnityEngine.Object.Destroy(base.gameObject);
 			}
@@ -130,19 +128,18 @@ namespace IOGame
 				{
 					Hide();
 				}
-				Vector3 vector = base.transform.forward;
+				Vector3 direction = base.transform.forward;
 				if (FixRotation)
 				{
-					vector *= -1f;
+					direction *= -1f;
 				}
-				float num = 6f;
-				Vector3 position = m_Waypoints[m_CurrentTargetWaypointIdx].position;
-				float sqrMagnitude = (base.transform.position - position).sqrMagnitude;
+				Vector3 targetPosition = m_Waypoints[m_CurrentTargetWaypointIdx].position;
+				float sqrDistance = (base.transform.position - targetPosition).sqrMagnitude;
 				// Within 10 units (100 squared) of the target waypoint the car slows down for the
 				// turn.
-				bool flag = sqrMagnitude < 100f;
-				Ray ray = new Ray(base.transform.position + Vector3.up, vector);
-				Debug.DrawRay(ray.origin, vector * m_Speed / 3f, Color.cyan);
+				bool slowDown = sqrDistance < 100f;
+				Ray ray = new Ray(base.transform.position + Vector3.up, direction);
+				Debug.DrawRay(ray.origin, direction * m_Speed / 3f, Color.cyan);
 				RaycastHit hitInfo;
 				// Ray length scales with speed: at 30 it looks 10 units ahead.
 				if (Physics.Raycast(ray, out hitInfo, m_Speed / 3f, s_CarLayerMask) && hitInfo.collider.CompareTag("Car"))
@@ -154,44 +151,44 @@ namespace IOGame
 						m_CoolDown = 1f;
 						return;
 					}
-					flag = true;
+					slowDown = true;
 				}
 				Vector3 forward = Vector3.RotateTowards(base.transform.forward, m_TargetDir, (float)Math.PI * UnityEngine.Time.deltaTime, 0f);
-				if (flag)
+				if (slowDown)
 				{
-					m_Speed -= 40f * UnityEngine.Time.deltaTime;
+					m_Speed -= k_Deceleration * UnityEngine.Time.deltaTime;
 				}
 				else
 				{
-					m_Speed += 30f * UnityEngine.Time.deltaTime;
+					m_Speed += k_Acceleration * UnityEngine.Time.deltaTime;
 				}
 				// Speed stays between 6 and 30, so a slowing car never fully stops unless blocked.
-				m_Speed = Mathf.Clamp(m_Speed, num, 30f);
-				base.transform.position = Vector3.MoveTowards(base.transform.position, position, m_Speed * UnityEngine.Time.deltaTime);
+				m_Speed = Mathf.Clamp(m_Speed, k_MinSpeed, MaxSpeed);
+				base.transform.position = Vector3.MoveTowards(base.transform.position, targetPosition, m_Speed * UnityEngine.Time.deltaTime);
 				base.transform.rotation = Quaternion.LookRotation(forward);
 				// Arrival means within 0.1 units (0.01 squared).
-				if (sqrMagnitude < 0.010000001f)
+				if (sqrDistance < 0.010000001f)
 				{
-					Transform transform = m_Waypoints[m_CurrentTargetWaypointIdx];
-					int num2 = (m_CurrentTargetWaypointIdx + 1) % m_Waypoints.Length;
+					Transform currentWaypoint = m_Waypoints[m_CurrentTargetWaypointIdx];
+					int nextWaypointIdx = (m_CurrentTargetWaypointIdx + 1) % m_Waypoints.Length;
 					if (m_CurrentTargetWaypointIdx == m_Waypoints.Length - 2)
 					{
 						m_ShouldHide = true;
 					}
 					// Wrapping to index 0 means the path is finished; the car is destroyed next
 					// frame.
-					if (num2 == 0)
+					if (nextWaypointIdx == 0)
 					{
 						m_ShouldDestroy = true;
 						return;
 					}
-					Transform transform2 = m_Waypoints[num2];
-					m_TargetDir = transform2.position - transform.position;
+					Transform nextWaypoint = m_Waypoints[nextWaypointIdx];
+					m_TargetDir = nextWaypoint.position - currentWaypoint.position;
 					if (FixRotation)
 					{
 						m_TargetDir *= -1f;
 					}
-					m_CurrentTargetWaypointIdx = num2;
+					m_CurrentTargetWaypointIdx = nextWaypointIdx;
 				}
 				
 			}

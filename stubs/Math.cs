@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's math types (Vector2/3, Quaternion, Mathf, Color, Bounds, Random)
-// and Unity.Mathematics.quaternion: left-handed, degrees, Euler order Z, X, Y. Not Unity's code.
+// Stand-in for the Unity engine's math types (Vector2/3, Quaternion, Mathf, Color, Bounds, Random):
+// left-handed, degrees, Euler order Z, X, Y. Not Unity's code.
 using System;
 
 namespace UnityEngine
@@ -229,15 +229,5 @@ namespace UnityEngine
                 }
             }
         }
-    }
-}
-
-namespace Unity.Mathematics
-{
-    public struct quaternion
-    {
-        public float x, y, z, w;
-        public static quaternion identity => new quaternion { w = 1 };
-        public static implicit operator UnityEngine.Quaternion(quaternion q) => new UnityEngine.Quaternion(q.x, q.y, q.z, q.w);
     }
 }
