@@ -10,8 +10,8 @@ namespace IOGame
 		/// </summary>
 		public static bool Sees(this Camera camera, Vector3 point)
 		{
-			Vector3 vector = camera.WorldToViewportPoint(point);
-			return vector.z > 1f && vector.x >= 0f && vector.x <= 1f && vector.y >= 0f && vector.y <= 1f;
+			Vector3 viewportPoint = camera.WorldToViewportPoint(point);
+			return viewportPoint.z > 1f && viewportPoint.x >= 0f && viewportPoint.x <= 1f && viewportPoint.y >= 0f && viewportPoint.y <= 1f;
 		}
 	}
 }

@@ -75,9 +75,7 @@ namespace IOGame
 				// The 1000-entry sequence repeats after 1000 spawns.
 				m_Idx = (m_Idx + 1) % 1000;
 			}
-			Car[] array = UnityEngine.Object.FindObjectsOfType<Car>();
-			Car[] array2 = array;
-			foreach (Car car in array2)
+			foreach (Car car in UnityEngine.Object.FindObjectsOfType<Car>())
 			{
 				if (car.enabled)
 				{

@@ -24,9 +24,9 @@ namespace IOGame
 		{
 			for (int i = 0; i < Times; i++)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(Object);
-				gameObject.transform.SetParent(Object.transform.parent);
-				gameObject.transform.localScale = Vector3.one;
+				GameObject clone = UnityEngine.Object.Instantiate(Object);
+				clone.transform.SetParent(Object.transform.parent);
+				clone.transform.localScale = Vector3.one;
 			}
 		}
 

@@ -62,7 +62,7 @@ namespace IOGame
 						{
 							PhotonNetwork.room.IsOpen = false;
 						}
-						if (PhotonNetwork.playerList.Length == 8)
+						if (PhotonNetwork.playerList.Length == MaxPlayerCount)
 						{
 							PhotonNetwork.room.IsOpen = false;
 						}
@@ -86,14 +86,13 @@ namespace IOGame
 			if (!PhotonNetwork.offlineMode)
 			{
 				// Only the master spawns AI, one per frame, until 8 saucers exist.
-				while (UfoSync.UfoCount < 8)
+				while (UfoSync.UfoCount < MaxPlayerCount)
 				{
 					if (PhotonNetwork.isMasterClient)
 					{
 						point = UnityEngine.Random.insideUnitSphere * 10f;
 						point.y = 0f;
-						GameObject item = SpawnAI(point, RandomName(), UnityEngine.Random.Range(int.MinValue, int.MaxValue), enabled: false);
-						ais.Add(item);
+						ais.Add(SpawnAI(point, RandomName(), UnityEngine.Random.Range(int.MinValue, int.MaxValue), enabled: false));
 					}
 					yield return null;
 				}
@@ -104,12 +103,7 @@ namespace IOGame
 			{
 				if (PhotonNetwork.isMasterClient)
 				{
-					ExitGames.Client.Photon.Hashtable customProperties = new ExitGames.Client.Photon.Hashtable { 
-					{
-						"st",
-						PhotonNetwork.time + 5.0
-					} };
-					PhotonNetwork.room.SetCustomProperties(customProperties);
+					PhotonNetwork.room.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "st", PhotonNetwork.time + 5.0 } });
 				}
 				yield return null;
 			}
@@ -119,22 +113,22 @@ namespace IOGame
 			while (PhotonNetwork.time < startTime)
 			{
 				// Rounds up, so 4.2 s remaining shows 5.
-				int num = Mathf.CeilToInt((float)(startTime - PhotonNetwork.time));
+				int secondsToStart = Mathf.CeilToInt((float)(startTime - PhotonNetwork.time));
 				// Shows each number once, not every frame.
-				if ((float)num != lastSecondsToStart)
+				if (secondsToStart != lastSecondsToStart)
 				{
-					Debug.Log(num);
-					MessageUI.ShowText($"GAME STARTS IN {num}", 1f);
+					Debug.Log(secondsToStart);
+					MessageUI.ShowText($"GAME STARTS IN {secondsToStart}", 1f);
 				}
-				lastSecondsToStart = num;
+				lastSecondsToStart = secondsToStart;
 				yield return null;
 			}
 			AudioSource.PlayClipAtPoint(GoSound, Vector3.zero);
 			m_LocalPlayer.GetComponent<UfoMovement>().enabled = true;
 			GameStarted = true;
-			foreach (GameObject item2 in ais)
+			foreach (GameObject ai in ais)
 			{
-				item2.GetComponent<UfoAI>().enabled = true;
+				ai.GetComponent<UfoAI>().enabled = true;
 			}
 			double endTime = startTime + 120.0;
 			float lastTimeToEnd = float.MaxValue;
@@ -161,29 +155,29 @@ namespace IOGame
 
 		private static GameObject SpawnLocalPlayer(Vector3 point, bool enabled = false)
 		{
-			GameObject gameObject = PhotonNetwork.Instantiate("Player", point, Quaternion.identity, 0, new object[1] { SkinSelection.SelectedSkinId });
-			gameObject.tag = "LocalPlayer";
-			gameObject.GetComponent<UfoMovement>().enabled = false;
+			GameObject player = PhotonNetwork.Instantiate("Player", point, Quaternion.identity, 0, new object[1] { SkinSelection.SelectedSkinId });
+			player.tag = "LocalPlayer";
+			player.GetComponent<UfoMovement>().enabled = false;
 			// Disabling first then setting the wanted state makes sure OnEnable runs on enable.
-			gameObject.GetComponent<UfoMovement>().enabled = enabled;
-			gameObject.GetComponent<UfoScore>().IsLocal = true;
-			return gameObject;
+			player.GetComponent<UfoMovement>().enabled = enabled;
+			player.GetComponent<UfoScore>().IsLocal = true;
+			return player;
 		}
 
 		private static GameObject SpawnAI(Vector3 position, string nick, int id, bool enabled)
 		{
 			int skinIdForAI = SkinSelection.GetSkinIdForAI(nick);
-			GameObject gameObject = PhotonNetwork.InstantiateSceneObject("Player", position, Quaternion.identity, 0, new object[3] { nick, id, skinIdForAI });
-			gameObject.GetComponent<UfoMovement>().enabled = false;
-			gameObject.GetComponent<UfoVisibility>().enabled = false;
-			gameObject.GetComponent<UfoAI>().enabled = enabled;
-			return gameObject;
+			GameObject ai = PhotonNetwork.InstantiateSceneObject("Player", position, Quaternion.identity, 0, new object[3] { nick, id, skinIdForAI });
+			ai.GetComponent<UfoMovement>().enabled = false;
+			ai.GetComponent<UfoVisibility>().enabled = false;
+			ai.GetComponent<UfoAI>().enabled = enabled;
+			return ai;
 		}
 
 		public void ScheduleRespawn(string nick, int id, bool isAI, int score, int killCount, float delay)
 		{
 			// TimeToEnd is 0 only after the match ends, so no respawns then.
-			if (!(TimeToEnd == 0f))
+			if (TimeToEnd != 0f)
 			{
 				Vector3 position = UnityEngine.Random.insideUnitSphere * 60f;
 				position.y = 0f;
@@ -194,31 +188,31 @@ namespace IOGame
 		private IEnumerator WaitAndSpawnCoroutine(float delay, Vector3 position, string nick, int id, bool isAI, int score, int killCount)
 		{
 			yield return new WaitForSeconds(delay);
-			GameObject gameObject;
+			GameObject ufo;
 			if (isAI)
 			{
-				gameObject = SpawnAI(position, nick, id, enabled: true);
+				ufo = SpawnAI(position, nick, id, enabled: true);
 			}
 			else
 			{
 				// Human respawns replace the tracked local player.
-				gameObject = (m_LocalPlayer = SpawnLocalPlayer(position, enabled: true));
+				ufo = (m_LocalPlayer = SpawnLocalPlayer(position, enabled: true));
 			}
-			gameObject.GetComponent<UfoScore>().KillCount = killCount;
-			gameObject.GetComponent<UfoScore>().Score = score;
+			ufo.GetComponent<UfoScore>().KillCount = killCount;
+			ufo.GetComponent<UfoScore>().Score = score;
 		}
 
 		/// <summary>
 		/// Toggles the static Disabled switch shared by all gameplay systems.
 		/// </summary>
-		private static void SetGameDisabled(bool e)
+		private static void SetGameDisabled(bool disabled)
 		{
-			ObjectSucking.Disabled = e;
-			UfoSync.Disabled = e;
-			UfoAI.Disabled = e;
-			UfoMovement.Disabled = e;
-			CarManager.Disabled = e;
-			UfoDeathHandler.Disabled = e;
+			ObjectSucking.Disabled = disabled;
+			UfoSync.Disabled = disabled;
+			UfoAI.Disabled = disabled;
+			UfoMovement.Disabled = disabled;
+			CarManager.Disabled = disabled;
+			UfoDeathHandler.Disabled = disabled;
 		}
 	}
 }

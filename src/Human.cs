@@ -63,12 +63,12 @@ namespace IOGame
 			}
 			base.transform.position += m_Direction * Speed * UnityEngine.Time.deltaTime;
 			base.transform.rotation = Quaternion.RotateTowards(base.transform.rotation, m_TargetRotation, UnityEngine.Time.deltaTime * 360f);
-			float num = Vector3.SqrMagnitude(base.transform.position - m_TargetPosition);
+			float sqrDist = Vector3.SqrMagnitude(base.transform.position - m_TargetPosition);
 			// Once distance starts growing, the waypoint was passed; this avoids needing an exact
 			// hit.
-			bool flag = num > m_LastSqrDist;
-			m_LastSqrDist = num;
-			if (!flag)
+			bool passedWaypoint = sqrDist > m_LastSqrDist;
+			m_LastSqrDist = sqrDist;
+			if (!passedWaypoint)
 			{
 				return;
 			}
@@ -87,8 +87,7 @@ namespace IOGame
 
 		public static void DestroyAll()
 		{
-			Human[] array = UnityEngine.Object.FindObjectsOfType<Human>();
-			foreach (Human human in array)
+			foreach (Human human in UnityEngine.Object.FindObjectsOfType<Human>())
 			{
 				UnityEngine.Object.Destroy(human.gameObject);
 			}

@@ -19,8 +19,8 @@ namespace IOGame
 			{
 				yield return null;
 			}
-			Path[] array = UnityEngine.Object.FindObjectsOfType<Path>().Where((Path i) => i.IsHumanPath).ToArray();
-			foreach (Path path in array)
+			Path[] humanPaths = UnityEngine.Object.FindObjectsOfType<Path>().Where((Path i) => i.IsHumanPath).ToArray();
+			foreach (Path path in humanPaths)
 			{
 				UnityEngine.Object.Instantiate(HumanPrefabs[UnityEngine.Random.Range(0, HumanPrefabs.Length)]).Path = path;
 			}

@@ -19,29 +19,28 @@ namespace IOGame
 		[ContextMenu("EncapsulateLevel")]
 		public void EncapsulateLevel()
 		{
-			Renderer[] array = UnityEngine.Object.FindObjectsOfType<Renderer>();
+			Renderer[] renderers = UnityEngine.Object.FindObjectsOfType<Renderer>();
 			// Starts at the origin, so the box always includes (0,0,0).
 			Bounds bounds = default(Bounds);
-			Renderer[] array2 = array;
-			foreach (Renderer renderer in array2)
+			foreach (Renderer renderer in renderers)
 			{
 				bounds.Encapsulate(renderer.bounds);
 			}
-			BoxCollider component = GetComponent<BoxCollider>();
-			component.center = bounds.center;
-			component.size = bounds.size;
+			BoxCollider boxCollider = GetComponent<BoxCollider>();
+			boxCollider.center = bounds.center;
+			boxCollider.size = bounds.size;
 		}
 
 		private void Awake()
 		{
-			BoxCollider component = GetComponent<BoxCollider>();
-			Bounds bounds = component.bounds;
+			BoxCollider boxCollider = GetComponent<BoxCollider>();
+			Bounds bounds = boxCollider.bounds;
 			MinX = bounds.min.x;
 			MaxX = bounds.max.x;
 			MinZ = bounds.min.z;
 			MaxZ = bounds.max.z;
 			// The collider only stores the size and is turned off so it does not collide.
-			component.enabled = false;
+			boxCollider.enabled = false;
 		}
 
 		public Vector3 Clamp(Vector3 position)

@@ -34,7 +34,7 @@ namespace IOGame
 
 		public static void ShowText(string message, float duration)
 		{
-			if (!(s_Instance == null))
+			if (s_Instance != null)
 			{
 				if (s_Instance.enabled)
 				{
