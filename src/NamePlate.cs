@@ -119,8 +119,8 @@ namespace IOGame
             if (pos.x < 0 || pos.x > 1 || pos.y < 0 || pos.y > 1)
             {
                 Vector2 directionToObject = new Vector2(pos.x - 0.5f, pos.y - 0.5f) * 2;
-                float angle = Mathf.Max(Mathf.Abs(directionToObject.x), Mathf.Abs(directionToObject.y));
-                pos = directionToObject / (angle * 2) + new Vector2(0.5f, 0.5f);
+                float largestAxis = Mathf.Max(Mathf.Abs(directionToObject.x), Mathf.Abs(directionToObject.y));
+                pos = directionToObject / (largestAxis * 2) + new Vector2(0.5f, 0.5f);
             }
 
             // Viewport 0..1 is mapped onto the canvas size, which assumes the canvas anchors

@@ -154,15 +154,13 @@ namespace IOGame
 
                         if ((radiusCenter - otherUfoPos).magnitude < attackDstThreshold)
                         {
-                            // The victim's nick is passed to OnKill and the killer's nick to Kill,
-                            // despite the variable names.
-                            string myNick = col.GetComponentInParent<UfoSync>().Nick;
-                            string herNick = GetComponent<UfoSync>().Nick;
+                            string herNick = col.GetComponentInParent<UfoSync>().Nick;
+                            string myNick = GetComponent<UfoSync>().Nick;
                             // Score is awarded only when Kill reports success, so a target already
                             // dying isn't counted twice.
-                            if (col.GetComponentInParent<UfoDeathHandler>().Kill(herNick))
+                            if (col.GetComponentInParent<UfoDeathHandler>().Kill(myNick))
                             {
-                                m_Score.OnKill(myNick);
+                                m_Score.OnKill(herNick);
                             }
                         }
                     }
@@ -273,10 +271,10 @@ namespace IOGame
                 Transform colTransform = col.transform;
                 // A random lerp rate each frame gives an uneven, swirling pull.
                 float t = UnityEngine.Random.Range(MinSuckSpeed, MaxSuckSpeed);
-                Vector3 padding = colTransform.position;
-                padding.y = 0;
-                padding = (padding - ufoPos2D).normalized;
-                Vector3 finalPos = ufoPos2D + (padding * (Radius * Mathf.Lerp(0.7f, 0.3f, i / 10f)));
+                Vector3 direction = colTransform.position;
+                direction.y = 0;
+                direction = (direction - ufoPos2D).normalized;
+                Vector3 finalPos = ufoPos2D + (direction * (Radius * Mathf.Lerp(0.7f, 0.3f, i / 10f)));
                 finalPos.y = (count - i) * (height / 2 / 10);
                 Vector3 pos = Vector3.Lerp(colTransform.position, finalPos, Time.deltaTime * t);
                 colTransform.position = pos;

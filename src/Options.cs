@@ -9,7 +9,7 @@ namespace IOGame
         public Dropdown QualityDropdown;
 
         [ContextMenu("Clear Prefs")]
-        public void DebugClearPregs()
+        public void DebugClearPrefs()
         {
             PlayerPrefs.DeleteAll();
             PlayerPrefs.Save();

@@ -60,15 +60,15 @@ namespace IOGame
             }
             for (int i = m_MovingTexts.Count - 1; i >= 0; i--)
             {
-                var pos = m_MovingTexts[i];
-                var anchored = pos.anchoredPosition;
+                var rect = m_MovingTexts[i];
+                var anchored = rect.anchoredPosition;
                 // Texts rise 1000 units per second and return to the pool above y = 300.
                 anchored.y += Time.deltaTime * 1000;
-                pos.anchoredPosition = anchored;
+                rect.anchoredPosition = anchored;
 
-                if (pos.anchoredPosition.y > 300)
+                if (rect.anchoredPosition.y > 300)
                 {
-                    pos.anchoredPosition = new Vector2(-9000, -9000);
+                    rect.anchoredPosition = new Vector2(-9000, -9000);
                     m_MovingTexts.RemoveAt(i);
                 }
             }

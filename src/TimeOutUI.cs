@@ -39,11 +39,11 @@ namespace IOGame
             if (!PhotonNetwork.offlineMode)
             {
                 var playerList = FindObjectOfType<PlayerList>();
-                playerList.FillList(s_Instance.PlayerLineTemplate, out int winnerIndex);
+                playerList.FillList(s_Instance.PlayerLineTemplate, out int myRank);
 
                 // Index 0 of the filled list is treated as the local win; any other index plays
                 // the losing sound.
-                AudioSource.PlayClipAtPoint(winnerIndex == 0 ? s_Instance.WinSound : s_Instance.LoseSound, Camera.main.transform.position);
+                AudioSource.PlayClipAtPoint(myRank == 0 ? s_Instance.WinSound : s_Instance.LoseSound, Camera.main.transform.position);
             }
             else
             {

@@ -29,7 +29,7 @@ namespace Tests
             Assert.Equal((0.3f, 1), (AudioListener.volume, QualitySettings.GetQualityLevel()));
 
             Play.Load("Menu");
-            Object.FindObjectOfType<Options>().DebugClearPregs();
+            Object.FindObjectOfType<Options>().DebugClearPrefs();
             PlayerPrefs.FilePath = PlayerPrefs.FilePath;
             Assert.Equal(-1, PlayerPrefs.GetFloat("volume", -1));
         }
