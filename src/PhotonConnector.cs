@@ -32,8 +32,8 @@ namespace IOGame
                 }
                 Debug.Log("in lobby");
 
-                // The 8 filters rooms by max players and must match MaxPlayers in CreateRoom.
-                PhotonNetwork.JoinRandomRoom(null, 8);
+                // The count filters rooms by max players and must match MaxPlayers in CreateRoom.
+                PhotonNetwork.JoinRandomRoom(null, GameManager.MaxPlayerCount);
             }
             else
             {
@@ -111,7 +111,7 @@ namespace IOGame
             string sceneToLoad = GetRandomLevelName();
             var props = new ExitGames.Client.Photon.Hashtable();
             props.Add("level", sceneToLoad);
-            PhotonNetwork.CreateRoom(null, new RoomOptions {MaxPlayers = 8, CustomRoomProperties = props}, null);
+            PhotonNetwork.CreateRoom(null, new RoomOptions {MaxPlayers = GameManager.MaxPlayerCount, CustomRoomProperties = props}, null);
         }
 
         private static string GetRandomLevelName()

@@ -55,7 +55,7 @@ namespace IOGame
                 var direction = (finalPos - transform.position).normalized;
                 // Time budget is travel time at 7 units per second plus one second of slack, e.g.
                 // 35 units gives 6 seconds.
-                var nextTargetSearchTime = Time.time + (transform.position - finalPos).magnitude / 7 + 1;
+                var nextTargetSearchTime = Time.time + (transform.position - finalPos).magnitude / UfoMovement.Speed + 1;
 
                 while (Time.time < nextTargetSearchTime && !Disabled)
                 {

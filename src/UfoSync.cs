@@ -38,7 +38,7 @@ namespace IOGame
             UfoCount++;
 
             // A ninth saucer is removed by its owner, keeping UfoCount within the eight colours.
-            if (UfoCount > 8 && photonView.isMine)
+            if (UfoCount > GameManager.MaxPlayerCount && photonView.isMine)
             {
                 PhotonNetwork.Destroy(gameObject);
 

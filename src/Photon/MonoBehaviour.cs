@@ -12,7 +12,7 @@ namespace Photon
             {
                 // The view lookup runs once and is cached for later calls.
                 if (this.pvCache == null)
-                    this.pvCache = PhotonView.Get((Component)this);
+                    this.pvCache = PhotonView.Get(this);
 
                 return this.pvCache;
             }
