@@ -90,9 +90,7 @@ namespace IOGame
                     // Iterates backwards so RemoveAt does not skip entries.
                     for (var i = m_PossibleTargets.Count - 1; i >= 0; --i)
                     {
-                        if (m_PossibleTargets[i] != null && m_PossibleTargets[i].gameObject.layer != 0)
-                            continue;
-                        else // Was eaten (null, or zero layer in Photon) - remove
+                        if (m_PossibleTargets[i] == null || m_PossibleTargets[i].gameObject.layer == 0) // Was eaten (null, or zero layer in Photon) - remove
                         {
                             m_PossibleTargets.RemoveAt(i);
                         }
